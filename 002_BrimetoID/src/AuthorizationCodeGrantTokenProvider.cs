@@ -297,6 +297,7 @@ namespace Brimeto.ID
         {
             WithConsumerSecret(consumerSecret);
             _redirectUrl = redirectUrl;
+            _scopes = new List<string> { "openid" };
             _messageHandler = messageHandler;
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using TCPAnalyticsSDK;
+using TCPAnalyticsSDK.src.model;
 using BrimetoCloud.Common;
 using BrimetoCloud.Common.Core;
 

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using TCPAnalyticsSDK;
+using TCPAnalyticsSDK.src.model;
 using BrimetoCloud.Common;
 using BrimetoCloud.Common.Core;
 

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Brimeto.ID
+{
+    public interface ITokenProvider
+    {
+        Task<string> RetrieveToken();
+    }
+}

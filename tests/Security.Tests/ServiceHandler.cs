@@ -1,0 +1,59 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Brimeto.ID;
+using IdentityServer;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// Hands each request to the sign-in stand-in's endpoints in process, which compute its answer.
+    /// </summary>
+    class ServiceHandler : HttpMessageHandler
+    {
+        public const string Issuer = "http://id.test";
+        public readonly SignInService Service = new SignInService("ada@example.com", "Ada", "Lovelace", "http://pictures.test/ada.png");
+        public HttpRequestMessage LastRequest;
+
+        public static FixedEndpointProvider Endpoints(string issuer = Issuer)
+        {
+            return new FixedEndpointProvider(productName: null)
+                .WithAuthorizationEndpoint(new Uri(issuer + "/authorize"))
+                .WithTokenEndpoint(new Uri(issuer + "/token"))
+                .WithTokenRevocationEndpoint()
+                .WithEndSessionEndpoint(new Uri(issuer + "/logout"))
+                .WithJWKSEndpoint(new Uri(issuer + "/jwks"))
+                .WithUserInfoEndpoint(new Uri(issuer + "/userinfo"))
+                .WithDeviceAuthorizationEndpoint(new Uri(issuer + "/device_authorization"));
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// What a browser gets from a GET: the redirect's location.
+        /// </summary>
+        public Uri Browse(string url)
+        {
+            var reply = Service.Handle("GET", new Uri(url), null, null);
+            return reply.Location == null ? null : new Uri(reply.Location);
+        }
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            LastRequest = request;
+            var body = request.Content == null ? null : await request.Content.ReadAsStringAsync();
+            var reply = Service.Handle(request.Method.Method, request.RequestUri, request.Headers.Authorization?.ToString(), body);
+            return new HttpResponseMessage((HttpStatusCode)reply.Status) { Content = new StringContent(reply.Json ?? "") };
+        }
+    }
+}
