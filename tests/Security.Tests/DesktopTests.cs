@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Brimeto.ID;
+using Brimeto.ID.Desktop;
+using IdentityServer;
+using Xunit;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// Desktop sign-in end to end, through the sign-in stand-in on a loopback port and the browser
+    /// stand-in. BROWSER is the process's own, so these tests run one after another.
+    /// </summary>
+    public class DesktopTests : IDisposable
+    {
+        private readonly ServiceHandler _handler = new ServiceHandler();
+        private readonly SignInServer _server;
+        private readonly string _browser = Path.Combine(RepositoryRoot(), "stubs", "browser");
+
+        public DesktopTests()
+        {
+            _server = new SignInServer(_handler.Service, ServiceHandler.FreePort());
+            Environment.SetEnvironmentVariable("BROWSER", _browser);
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        private static string RepositoryRoot()
+        {
+            var directory = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(directory, "Security.sln")))
+            {
+                directory = Path.GetDirectoryName(directory);
+            }
+            return directory;
+        }
+
+        private class DictionaryStorage : Dictionary<string, string>, IPersistantStorage
+        {
+            public void SetItem(string key, string value) => this[key] = value;
+            public string GetItem(string key) => this[key];
+            public void RemoveItem(string key) => Remove(key);
+        }
+
+        private LocalhostAuthenticator Authenticator()
+        {
+            return new LocalhostAuthenticator(ServiceHandler.Endpoints(_server.BaseAddress), "desktop", new[] { "profile", "email" });
+        }
+
+        /// <summary>
+        /// A browser script of the test's own.
+        /// </summary>
+        private string Script(string body)
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "#!/bin/sh\n" + body + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
+            return path;
+        }
+
+        [Fact]
+        public async Task LocalhostAuthenticator_LogsInThroughTheBrowserAndOut()
+        {
+            using (var authenticator = Authenticator())
+            {
+                Assert.Null(await authenticator.GetUserInfo());
+                Assert.True(await authenticator.Login(timeoutInMs: 30000));
+                Assert.True(authenticator.IsLoggedIn);
+
+                var user = await authenticator.GetUserInfo();
+                Assert.Equal("ada@example.com", user.Id);
+                Assert.Equal("ada@example.com", user.Email);
+                Assert.True(user.EmailVerified);
+                Assert.Equal("Ada", user.GivenName);
+                Assert.Equal("Lovelace", user.FamilyName);
+                Assert.Equal("http://pictures.test/ada.png", user.Picture.AbsoluteUri);
+                var token = await authenticator.TokenProvider.RetrieveToken();
+                Assert.Equal("ada@example.com", new System.IdentityModel.Tokens.Jwt.JwtSecurityToken(token).Subject);
+
+                Assert.True(await authenticator.Logout(singleSignOut: true));
+                Assert.False(authenticator.IsLoggedIn);
+                Assert.Null(await authenticator.GetUserInfo());
+                Assert.Null(await authenticator.TokenProvider.RetrieveToken());
+            }
+        }
+
+        [Fact]
+        public async Task LocalhostAuthenticator_StartsSignedInFromItsStorage()
+        {
+            var storage = new EncryptedStorage(new DictionaryStorage(), new byte[] { 1 });
+            using (var first = Authenticator().WithPersistentStorage(storage))
+            {
+                Assert.False(first.IsLoggedIn);
+                Assert.True(await first.Login(timeoutInMs: 30000));
+            }
+
+            // No browser is needed for a cached sign-in.
+            Environment.SetEnvironmentVariable("BROWSER", "false");
+            using (var second = Authenticator().WithPersistentStorage(storage))
+            {
+                Assert.True(second.IsLoggedIn);
+                Assert.True(await second.Login(timeoutInMs: 1000));
+                Assert.Equal("Ada", (await second.GetUserInfo()).GivenName);
+                Assert.True(await second.Logout());
+            }
+            using (var third = Authenticator().WithPersistentStorage(storage))
+            {
+                Assert.False(third.IsLoggedIn);
+            }
+        }
+
+        [Fact]
+        public async Task LocalhostAuthenticator_RefusesARedirectWithAnotherState()
+        {
+            Environment.SetEnvironmentVariable("BROWSER", Script(
+                "curl -s \"$(curl -s -o /dev/null -w '%{redirect_url}' \"$1\" | sed 's/state=[^&]*/state=forged/')\" >/dev/null"));
+            using (var authenticator = Authenticator())
+            {
+                Assert.False(await authenticator.Login(timeoutInMs: 30000));
+                Assert.False(authenticator.IsLoggedIn);
+            }
+        }
+    }
+}
