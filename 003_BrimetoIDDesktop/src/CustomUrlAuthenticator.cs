@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Brimeto.ID;
 using System;
+using System.Linq;
 using System.IO.Pipes;
 using System.Text;
 using TCPAnalyticsSDK;
@@ -62,15 +63,24 @@ namespace Brimeto.ID.Desktop
         /// <returns>False if your process should continue. True if your process should exit.</returns>
         public async Task<bool> ApplicationShouldExit(object[] args)
         {
-            string url = "test";
-            // A new GUID name is used each time, so no server is listening on it.
-            var pipeName = Guid.NewGuid().ToString("D");
-            using (var client = new NamedPipeClientStream(pipeName))
+            // This instance was started with the redirect URL; its state names the pipe of the
+            // instance that waits for it.
+            foreach (var url in args.OfType<string>())
             {
-                var buffer = Encoding.UTF8.GetBytes(url);
-                await client.WriteAsync(buffer, 0, buffer.Length);
-                return true;
+                var state = url.Split('?').Skip(1).SelectMany(query => query.Split('&')).FirstOrDefault(pair => pair.StartsWith("state="));
+                if (state == null)
+                {
+                    continue;
+                }
+                using (var client = new NamedPipeClientStream(Uri.UnescapeDataString(state.Substring("state=".Length))))
+                {
+                    await client.ConnectAsync();
+                    var buffer = Encoding.UTF8.GetBytes(url);
+                    await client.WriteAsync(buffer, 0, buffer.Length);
+                    return true;
+                }
             }
+            return false;
         }
 
         /// <summary>
@@ -97,9 +107,9 @@ namespace Brimeto.ID.Desktop
             var pipeName = Guid.NewGuid().ToString("D");
             using (var pipe = new NamedPipeServerStream(pipeName))
             {
-                // The connection wait is started and not awaited, so the browser launch below is
-                // not delayed by it.
-                pipe.WaitForConnectionAsync();
+                // The connection is taken in OnConnection, so the browser launch below is not
+                // delayed by it.
+                pipe.BeginWaitForConnection(OnConnection, pipe);
 
                 // The pipe name is passed to the token provider so that the redirect can write the
                 // returned code back to this process.
@@ -172,6 +182,7 @@ namespace Brimeto.ID.Desktop
             Task.Run(async () =>
             {
                 var pipe = (ar.AsyncState as NamedPipeServerStream);
+                pipe.EndWaitForConnection(ar);
 
                 byte[] buffer = new byte[256];
                 // A single read of at most 256 bytes is taken, so a longer redirect arrives cut
@@ -179,9 +190,14 @@ namespace Brimeto.ID.Desktop
                 var count = await pipe.ReadAsync(buffer, 0, buffer.Length);
                 var redirect = Encoding.UTF8.GetString(buffer, 0, count);
 
-                // A valid code completes the flow with true and an invalid one with false; both
-                // use SetResult, which throws if cancellation already completed the source.
-                if (await _tokenProvider.ValidateCode(redirect)) {
+                // A logout's redirect carries no code and completes the flow with true. A login's
+                // code is redeemed: a valid code completes the flow with true and an invalid one
+                // with false; both use SetResult, which throws if cancellation already completed
+                // the source.
+                var query = new Uri(redirect).Query;
+                if (!query.TrimStart('?').Split('&').Any(pair => pair.StartsWith("code="))) {
+                    _taskCompletionSource.SetResult(true);
+                } else if (await _tokenProvider.ValidateQuery(query)) {
                     _taskCompletionSource.SetResult(true);
                 } else {
                     _taskCompletionSource.SetResult(false);

@@ -125,5 +125,36 @@ namespace Security.Tests
                 Assert.False(authenticator.IsLoggedIn);
             }
         }
+        [Fact]
+        public async Task CustomUrlAuthenticator_LogsInAndOutThroughTheAppsSecondInstance()
+        {
+            const string redirect = "brimeto-example://callback";
+            // The desktop starts the app's second instance with the custom-scheme URL; here it
+            // only writes the URL down, and the test plays that instance with it.
+            var urls = Path.GetTempFileName();
+            File.Delete(urls);
+            Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" >> " + urls));
+            var provider = new AuthorizationCodeGrantTokenProvider(ServiceHandler.Endpoints(_server.BaseAddress), "desktop", redirect)
+                .WithLogoutRedirect(redirect);
+            var authenticator = new CustomUrlAuthenticator(provider);
+
+            async Task<bool> SecondInstance(Task<bool> flow, int line)
+            {
+                while (!File.Exists(urls) || File.ReadAllLines(urls).Length < line)
+                {
+                    await Task.Delay(50);
+                }
+                var secondInstance = new CustomUrlAuthenticator(provider);
+                Assert.False(await secondInstance.ApplicationShouldExit(new object[] { "--started-by-the-desktop" }));
+                Assert.True(await secondInstance.ApplicationShouldExit(new object[] { File.ReadAllLines(urls)[line - 1] }));
+                return await flow;
+            }
+
+            Assert.True(await SecondInstance(authenticator.Login(timeoutInMs: 30000), 1));
+            Assert.Equal("ada@example.com", new System.IdentityModel.Tokens.Jwt.JwtSecurityToken(await provider.RetrieveToken()).Subject);
+            Assert.NotNull(await provider.RetrieveIdToken());
+
+            Assert.True(await SecondInstance(authenticator.Logout(), 2));
+        }
     }
 }
