@@ -14,12 +14,12 @@ namespace Brimeto.ID
 
         public void SetItem(string key, string value)
         {
-            _storage.SetItem(key, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), _additionalEntropy, DataProtectionScope.CurrentUser)));
+            _storage.SetItem(key, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), _secret, DataProtectionScope.CurrentUser)));
         }
 
         public string GetItem(string key)
         {
-            return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(_storage.GetItem(key)), _additionalEntropy, DataProtectionScope.CurrentUser));
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(_storage.GetItem(key)), _secret, DataProtectionScope.CurrentUser));
         }
 
         public void RemoveItem(string key)

@@ -19,13 +19,6 @@ namespace Security.Tests
         private const string RedirectUrl = "http://127.0.0.1:5000/";
         private readonly ServiceHandler _handler = new ServiceHandler();
 
-        private class DictionaryStorage : Dictionary<string, string>, IPersistantStorage
-        {
-            public void SetItem(string key, string value) => this[key] = value;
-            public string GetItem(string key) => this[key];
-            public void RemoveItem(string key) => Remove(key);
-        }
-
         private class ListLogger : List<string>, ILogger
         {
             public void Log(string message) => Add(message);
@@ -176,6 +169,8 @@ namespace Security.Tests
             storage.SetItem("key", "secret value");
             Assert.DoesNotContain("secret", plain["key"]);
             Assert.Equal("secret value", storage.GetItem("key"));
+            // Only the same secret reads it back.
+            Assert.ThrowsAny<Exception>(() => new EncryptedStorage(plain, new byte[] { 1, 2, 4 }).GetItem("key"));
             storage.RemoveItem("key");
             Assert.Empty(plain);
 

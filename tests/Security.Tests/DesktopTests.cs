@@ -40,13 +40,6 @@ namespace Security.Tests
             return directory;
         }
 
-        private class DictionaryStorage : Dictionary<string, string>, IPersistantStorage
-        {
-            public void SetItem(string key, string value) => this[key] = value;
-            public string GetItem(string key) => this[key];
-            public void RemoveItem(string key) => Remove(key);
-        }
-
         private LocalhostAuthenticator Authenticator()
         {
             return new LocalhostAuthenticator(ServiceHandler.Endpoints(_server.BaseAddress), "desktop", new[] { "profile", "email" });

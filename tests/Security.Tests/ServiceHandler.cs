@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -9,6 +10,16 @@ using IdentityServer;
 
 namespace Security.Tests
 {
+    /// <summary>
+    /// The caller's own storage, in memory.
+    /// </summary>
+    class DictionaryStorage : Dictionary<string, string>, IPersistantStorage
+    {
+        public void SetItem(string key, string value) => this[key] = value;
+        public string GetItem(string key) => this[key];
+        public void RemoveItem(string key) => Remove(key);
+    }
+
     /// <summary>
     /// Hands each request to the sign-in stand-in's endpoints in process, which compute its answer.
     /// </summary>
