@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Brimeto.ID;
 using Brimeto.ID.Desktop;
@@ -148,6 +149,39 @@ namespace Security.Tests
             Assert.NotNull(await provider.RetrieveIdToken());
 
             Assert.True(await SecondInstance(authenticator.Logout(), 2));
+        }
+        [Fact]
+        public async Task Browser_HandsTheUrlToTheUsersBrowser()
+        {
+            var opened = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("BROWSER", Script("echo \"$1\" > " + opened));
+            Browser.Launch(new Uri("http://127.0.0.1:1/path?a=1&b=two%20words"));
+            for (var wait = 0; wait < 200 && new FileInfo(opened).Length == 0; wait++)
+            {
+                await Task.Delay(50);
+            }
+            Assert.Equal("http://127.0.0.1:1/path?a=1&b=two%20words", File.ReadAllText(opened).Trim());
+        }
+
+        [Fact]
+        public async Task LocalhostListener_HandsTheRedirectsQueryToItsCallback()
+        {
+            using (var listener = new LocalhostListener())
+            {
+                Assert.True(listener.Start());
+                var replaced = new TaskCompletionSource<bool>();
+                await listener.SetCallbackFunction((success, query) => Task.FromResult(replaced.TrySetResult(success)));
+                var received = new TaskCompletionSource<string>();
+                await listener.SetCallbackFunction((success, query) => Task.FromResult(received.TrySetResult(success + " " + query["code"])));
+                // The callback it replaced is told that no answer came.
+                Assert.False(await replaced.Task);
+
+                var page = await new HttpClient().GetStringAsync($"http://{listener.Address}:{listener.Port}/?code=abc&state=s");
+                Assert.Contains("You may now close this window", page);
+                Assert.Equal("True abc", await received.Task);
+                // A fixed port is tried alone.
+                Assert.False(new LocalhostListener().Start(listener.Port));
+            }
         }
     }
 }
