@@ -224,7 +224,8 @@ namespace IdentityServer
             };
             if (user)
             {
-                json["id_token"] = Sign(payload);
+                claims["jti"] = NewSecret();
+                json["id_token"] = Sign(JwtPayload.Deserialize(claims.ToString()));
             }
             return new Reply { Json = json.ToString() };
         }
