@@ -297,6 +297,7 @@ namespace Security.Tests
             var keys = new Dictionary<string, RSACryptoServiceProvider>();
             Assert.Same(keys, await new FixedKeySetProvider(keys).RetrieveKeySet());
         }
+
         [Fact]
         public async Task ValidatedClaimsetProvider_ChecksSignatureAndLifetimeAgainstTheServicesKeySet()
         {

@@ -57,6 +57,18 @@ namespace Security.Tests
             return path;
         }
 
+        /// <summary>
+        /// The given line of a file that a browser or URL handler script writes, once it is there.
+        /// </summary>
+        private static async Task<string> WrittenLine(string path, int line)
+        {
+            for (var wait = 0; wait < 200 && File.ReadAllLines(path).Length < line; wait++)
+            {
+                await Task.Delay(50);
+            }
+            return File.ReadAllLines(path)[line - 1];
+        }
+
         [Fact]
         public async Task LocalhostAuthenticator_LogsInThroughTheBrowserAndOut()
         {
@@ -119,6 +131,7 @@ namespace Security.Tests
                 Assert.False(authenticator.IsLoggedIn);
             }
         }
+
         [Fact]
         public async Task CustomUrlAuthenticator_LogsInAndOutThroughTheAppsSecondInstance()
         {
@@ -126,7 +139,6 @@ namespace Security.Tests
             // The desktop starts the app's second instance with the custom-scheme URL; here it
             // only writes the URL down, and the test plays that instance with it.
             var urls = Path.GetTempFileName();
-            File.Delete(urls);
             Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" >> " + urls));
             var provider = new AuthorizationCodeGrantTokenProvider(ServiceHandler.Endpoints(_server.BaseAddress), "desktop", redirect)
                 .WithLogoutRedirect(redirect);
@@ -134,13 +146,10 @@ namespace Security.Tests
 
             async Task<bool> SecondInstance(Task<bool> flow, int line)
             {
-                while (!File.Exists(urls) || File.ReadAllLines(urls).Length < line)
-                {
-                    await Task.Delay(50);
-                }
+                var url = await WrittenLine(urls, line);
                 var secondInstance = new CustomUrlAuthenticator(provider);
                 Assert.False(await secondInstance.ApplicationShouldExit(new object[] { "--started-by-the-desktop" }));
-                Assert.True(await secondInstance.ApplicationShouldExit(new object[] { File.ReadAllLines(urls)[line - 1] }));
+                Assert.True(await secondInstance.ApplicationShouldExit(new object[] { url }));
                 return await flow;
             }
 
@@ -150,17 +159,14 @@ namespace Security.Tests
 
             Assert.True(await SecondInstance(authenticator.Logout(), 2));
         }
+
         [Fact]
         public async Task Browser_HandsTheUrlToTheUsersBrowser()
         {
             var opened = Path.GetTempFileName();
             Environment.SetEnvironmentVariable("BROWSER", Script("echo \"$1\" > " + opened));
             Browser.Launch(new Uri("http://127.0.0.1:1/path?a=1&b=two%20words"));
-            for (var wait = 0; wait < 200 && new FileInfo(opened).Length == 0; wait++)
-            {
-                await Task.Delay(50);
-            }
-            Assert.Equal("http://127.0.0.1:1/path?a=1&b=two%20words", File.ReadAllText(opened).Trim());
+            Assert.Equal("http://127.0.0.1:1/path?a=1&b=two%20words", await WrittenLine(opened, 1));
         }
 
         [Fact]
