@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Brimeto.ID;
 using System;
 using System.Linq;
+using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using TCPAnalyticsSDK;
@@ -184,23 +185,28 @@ namespace Brimeto.ID.Desktop
                 var pipe = (ar.AsyncState as NamedPipeServerStream);
                 pipe.EndWaitForConnection(ar);
 
-                byte[] buffer = new byte[256];
-                // A single read of at most 256 bytes is taken, so a longer redirect arrives cut
-                // short and is validated that way.
-                var count = await pipe.ReadAsync(buffer, 0, buffer.Length);
-                var redirect = Encoding.UTF8.GetString(buffer, 0, count);
+                // The second instance closes its end after writing, so the whole redirect is read.
+                var redirect = await new StreamReader(pipe, Encoding.UTF8).ReadToEndAsync();
 
+                // A redirect with an error (the sign-in was refused) completes the flow with false.
                 // A logout's redirect carries no code and completes the flow with true. A login's
-                // code is redeemed: a valid code completes the flow with true and an invalid one
-                // with false; both use SetResult, which throws if cancellation already completed
-                // the source.
+                // code is redeemed: a valid code completes the flow with true, and one that is
+                // invalid or that the service refuses with false; all use SetResult, which throws
+                // if cancellation already completed the source.
                 var query = new Uri(redirect).Query;
-                if (!query.TrimStart('?').Split('&').Any(pair => pair.StartsWith("code="))) {
-                    _taskCompletionSource.SetResult(true);
-                } else if (await _tokenProvider.ValidateQuery(query)) {
+                var pairs = query.TrimStart('?').Split('&');
+                if (pairs.Any(pair => pair.StartsWith("error="))) {
+                    _taskCompletionSource.SetResult(false);
+                } else if (!pairs.Any(pair => pair.StartsWith("code="))) {
                     _taskCompletionSource.SetResult(true);
                 } else {
-                    _taskCompletionSource.SetResult(false);
+                    var valid = false;
+                    try {
+                        valid = await _tokenProvider.ValidateQuery(query);
+                    } catch (Exception) {
+                        // ValidateQuery throws when the service refuses the code.
+                    }
+                    _taskCompletionSource.SetResult(valid);
                 }
 
             }).Wait();

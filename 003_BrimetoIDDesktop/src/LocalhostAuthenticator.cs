@@ -140,14 +140,22 @@ namespace Brimeto.ID.Desktop
 				{
 					// True only if the listener reports success, the returned state equals the
 					// GUID made for this attempt, and a code is present and passes ValidateCode. A
-					// callback replaced before any reply gets success false and completes false.
-					completionSource.SetResult(
-					   success &&
-					   queryString.AllKeys.Contains("state") &&
-					   queryString["state"].Equals(state) &&
-					   queryString.AllKeys.Contains("code") &&
-					   await _tokenProvider.ValidateCode(queryString["code"])
-					);
+					// callback replaced before any reply gets success false and completes false,
+					// and so does a code that the service refuses, for which ValidateCode throws.
+					try
+					{
+						completionSource.SetResult(
+						   success &&
+						   queryString.AllKeys.Contains("state") &&
+						   queryString["state"].Equals(state) &&
+						   queryString.AllKeys.Contains("code") &&
+						   await _tokenProvider.ValidateCode(queryString["code"])
+						);
+					}
+					catch (Exception)
+					{
+						completionSource.TrySetResult(false);
+					}
 				}
 			});
 

@@ -121,14 +121,18 @@ namespace Security.Tests
         }
 
         [Fact]
-        public async Task LocalhostAuthenticator_RefusesARedirectWithAnotherState()
+        public async Task LocalhostAuthenticator_RefusesARedirectWithAnotherStateOrARefusedCode()
         {
-            Environment.SetEnvironmentVariable("BROWSER", Script(
-                "curl -s \"$(curl -s -o /dev/null -w '%{redirect_url}' \"$1\" | sed 's/state=[^&]*/state=forged/')\" >/dev/null"));
             using (var authenticator = Authenticator())
             {
-                Assert.False(await authenticator.Login(timeoutInMs: 30000));
-                Assert.False(authenticator.IsLoggedIn);
+                foreach (var rewrite in new[] { "s/state=[^&]*/state=forged/", "s/code=[^&]*/code=refused/" })
+                {
+                    Environment.SetEnvironmentVariable("BROWSER", Script(
+                        "curl -s \"$(curl -s -o /dev/null -w '%{redirect_url}' \"$1\" | sed '" + rewrite + "')\" >/dev/null"));
+                    // False as soon as the redirect is refused, not a TimeoutException.
+                    Assert.False(await authenticator.Login(timeoutInMs: 30000));
+                    Assert.False(authenticator.IsLoggedIn);
+                }
             }
         }
 
@@ -139,7 +143,6 @@ namespace Security.Tests
             // The desktop starts the app's second instance with the custom-scheme URL; here it
             // only writes the URL down, and the test plays that instance with it.
             var urls = Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" >> " + urls));
             var provider = new AuthorizationCodeGrantTokenProvider(ServiceHandler.Endpoints(_server.BaseAddress), "desktop", redirect)
                 .WithLogoutRedirect(redirect);
             var authenticator = new CustomUrlAuthenticator(provider);
@@ -153,11 +156,20 @@ namespace Security.Tests
                 return await flow;
             }
 
-            Assert.True(await SecondInstance(authenticator.Login(timeoutInMs: 30000), 1));
+            // The user refuses the sign-in, then the service refuses the code.
+            Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" | sed 's/code=[^&]*/error=access_denied/' >> " + urls));
+            Assert.False(await SecondInstance(authenticator.Login(timeoutInMs: 30000), 1));
+            Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" | sed 's/code=[^&]*/code=refused/' >> " + urls));
+            Assert.False(await SecondInstance(authenticator.Login(timeoutInMs: 30000), 2));
+            Assert.Null(await provider.RetrieveToken());
+
+            // A redirect over 256 bytes, its code after 300 bytes of another parameter.
+            Environment.SetEnvironmentVariable("URL_HANDLER", Script("echo \"$1\" | sed 's/?/?padding=" + new string('0', 300) + "\\&/' >> " + urls));
+            Assert.True(await SecondInstance(authenticator.Login(timeoutInMs: 30000), 3));
             Assert.Equal("ada@example.com", new System.IdentityModel.Tokens.Jwt.JwtSecurityToken(await provider.RetrieveToken()).Subject);
             Assert.NotNull(await provider.RetrieveIdToken());
 
-            Assert.True(await SecondInstance(authenticator.Logout(), 2));
+            Assert.True(await SecondInstance(authenticator.Logout(), 4));
         }
 
         [Fact]
