@@ -40,11 +40,10 @@ namespace Brimeto.ID
         }
 
         /// <summary>
-        /// Chains to the string constructor, so the init event is sent twice for this overload.
+        /// Chains to the string constructor, which sends the init event.
         /// </summary>
         public AuthorizationCodeGrantTokenProvider(IEndpointProvider endpointProvider, string consumerKey, Uri redirectUri, string productName = null) : this(endpointProvider, consumerKey, redirectUri.AbsoluteUri, productName)
         {
-            TCPAnalytics.SendInitEvent(GetType().Name, this._gaParameters);
         }
 
         public AuthorizationCodeGrantTokenProvider WithScopes(IEnumerable<string> scopes)
@@ -141,13 +140,12 @@ namespace Brimeto.ID
         {
             TCPAnalytics.SendMethodEvent("ValidateQuery", this._gaParameters);
             var result = new Dictionary<string, string>();
-            // A leading "?" is optional; each pair is split on "=" and the value is taken as the
-            // last piece.
+            // A leading "?" is optional; each pair is split on its first "=", so the value keeps
+            // any "=" of its own.
             foreach (var pair in query.TrimStart('?').Split('&'))
             {
-                var kvp = pair.Split('=');
-                // A repeated key throws from Dictionary.Add, and a value containing "=" keeps only
-                // its part after the last "=".
+                var kvp = pair.Split(new[] { '=' }, 2);
+                // A repeated key throws from Dictionary.Add.
                 result.Add(kvp.First(), Uri.UnescapeDataString(kvp.Last()));
             }
 

@@ -91,6 +91,7 @@ namespace Brimeto.ID
 
         private async Task<string> GetSubjectFromJwtToken()
         {
+            await new SynchronizationContextRemover();
             if (_tokenProvider != null)
             {
                 var jwtToken = new JwtSecurityTokenHandler();

@@ -139,7 +139,7 @@ namespace Brimeto.ID
         /// <param name="cancellationToken">
         /// pass through parameter to the http client (ex. using a timeout)
         /// </param>
-        public async void PerformTokenRequest(string deviceCode,
+        public async Task PerformTokenRequest(string deviceCode,
            int pollInterval = 5,
            int timeout = 180,
            Action<DeviceAuthorizationStatus> onCallback = null,
@@ -202,7 +202,7 @@ namespace Brimeto.ID
                             onCallback?.Invoke(status);
                         }
                     }
-                    await Task.Delay((int)TimeSpan.FromSeconds(pollInterval).TotalMilliseconds);
+                    await Task.Delay((int)TimeSpan.FromSeconds(pollInterval).TotalMilliseconds, cancellationToken);
                 }
                 catch (Exception ex)
                 {
@@ -289,7 +289,7 @@ namespace Brimeto.ID
                         }
                         var tokenResponse = JObject.Parse(await response.Content.ReadAsStringAsync()).ToObject<TokenResponse>();
                         _accessToken = tokenResponse.access_token;
-                        _refreshToken = tokenResponse.refresh_token;
+                        _refreshToken = tokenResponse.refresh_token ?? _refreshToken;
                         _idToken = tokenResponse.id_token;
                         _tokenExpiry = _timeProvider().AddSeconds(tokenResponse.expires_in);
 

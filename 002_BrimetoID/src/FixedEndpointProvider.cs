@@ -27,6 +27,7 @@ namespace Brimeto.ID
             _endSessionEndpoint = that._endSessionEndpoint;
             _jwksEndpoint = that._jwksEndpoint;
             _deviceAuthorizationEndpoint = that._deviceAuthorizationEndpoint;
+            _gaParameters = that._gaParameters;
         }
 
         public FixedEndpointProvider WithAuthorizationEndpoint(Uri authorizationEndpoint)
@@ -57,7 +58,7 @@ namespace Brimeto.ID
         {
             return new FixedEndpointProvider(this)
             {
-                _tokenRevocationEndpoint = tokenRevocationEndpoint ?? new Uri(_tokenEndpoint.GetLeftPart(UriPartial.Authority) + "/revoke", UriKind.Absolute)
+                _tokenRevocationEndpoint = tokenRevocationEndpoint ?? (_tokenEndpoint != null ? new Uri(_tokenEndpoint.GetLeftPart(UriPartial.Authority) + "/revoke", UriKind.Absolute) : null)
             };
         }
 
@@ -93,6 +94,7 @@ namespace Brimeto.ID
                                      Uri jwksEndpoint = null,
                                      Uri endSessionEndpoint = null,
                                      Uri deviceAuthorizationEndpoint = null)
+            : this((string)null)
         {
             _authorizationEndpoint = authorizationEndpoint;
             _tokenEndpoint = tokenEndpoint;

@@ -54,6 +54,8 @@ namespace IdentityServer
         public readonly Dictionary<string, string> ClientSecrets = new Dictionary<string, string>();
         public int AccessTokenLifetime = 3600;
         public int DeviceCodeLifetime = 300;
+        /// <summary>Whether a refresh answers with a new refresh token, or keeps the one given.</summary>
+        public bool RotateRefreshTokens = true;
 
         public SignInService(string email, string givenName, string familyName, string picture)
         {
@@ -123,11 +125,11 @@ namespace IdentityServer
                     }
                     return Tokens(grant);
                 case "refresh_token":
-                    if (!_refreshTokens.TryRemove(form["refresh_token"] ?? "", out grant))
+                    if (!(RotateRefreshTokens ? _refreshTokens.TryRemove(form["refresh_token"] ?? "", out grant) : _refreshTokens.TryGetValue(form["refresh_token"] ?? "", out grant)))
                     {
                         return Error(400, "invalid_grant");
                     }
-                    return Tokens(grant);
+                    return Tokens(grant, RotateRefreshTokens);
                 case "client_credentials":
                     if (authorization == null || !authorization.StartsWith("Basic "))
                     {
@@ -203,7 +205,7 @@ namespace IdentityServer
         /// <summary>
         /// New access and refresh tokens for the grant's subject, and an id token for a user.
         /// </summary>
-        private Reply Tokens(Grant grant)
+        private Reply Tokens(Grant grant, bool newRefreshToken = true)
         {
             var user = grant.Subject == (string)_profile["sub"];
             var claims = user ? (JObject)_profile.DeepClone() : new JObject { ["sub"] = grant.Subject };
@@ -213,15 +215,18 @@ namespace IdentityServer
             var payload = JwtPayload.Deserialize(claims.ToString());
             var accessToken = Sign(payload);
             _accessTokens[accessToken] = payload;
-            var refreshToken = NewSecret();
-            _refreshTokens[refreshToken] = grant;
             var json = new JObject
             {
                 ["access_token"] = accessToken,
                 ["token_type"] = "Bearer",
-                ["expires_in"] = AccessTokenLifetime,
-                ["refresh_token"] = refreshToken
+                ["expires_in"] = AccessTokenLifetime
             };
+            if (newRefreshToken)
+            {
+                var refreshToken = NewSecret();
+                _refreshTokens[refreshToken] = grant;
+                json["refresh_token"] = refreshToken;
+            }
             if (user)
             {
                 claims["jti"] = NewSecret();

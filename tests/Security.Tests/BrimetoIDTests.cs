@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Brimeto.ID;
@@ -22,6 +23,14 @@ namespace Security.Tests
         private class ListLogger : List<string>, ILogger
         {
             public void Log(string message) => Add(message);
+        }
+
+        /// <summary>
+        /// A UI thread's context while that thread is blocked: what is posted to it does not run.
+        /// </summary>
+        private class BlockedUiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) { }
         }
 
         private AuthorizationCodeGrantTokenProvider CodeProvider(string secret = null)
@@ -242,6 +251,15 @@ namespace Security.Tests
             now = now.AddHours(2);
             Assert.NotEqual(token, await provider.RetrieveToken());
             Assert.NotEqual(refreshToken, provider.RetrieveRefreshToken());
+
+            // A service that keeps its refresh tokens sends none with a refresh; the one held serves again.
+            _handler.Service.RotateRefreshTokens = false;
+            refreshToken = provider.RetrieveRefreshToken();
+            now = now.AddHours(2);
+            token = await provider.RetrieveToken();
+            Assert.Equal(refreshToken, provider.RetrieveRefreshToken());
+            now = now.AddHours(2);
+            Assert.NotEqual(token, await provider.RetrieveToken());
         }
 
         [Fact]
@@ -257,6 +275,10 @@ namespace Security.Tests
             await Task.Delay(10);
             Assert.Equal(DeviceAuthorizationStatus.CODE_EXPIRED, Assert.Single(await Poll(provider, expired.DeviceCode)));
             Assert.Null(provider.RetrieveRefreshToken());
+
+            // An error that has no status ends the polling with an exception that the caller gets.
+            var unknown = await Assert.ThrowsAsync<Exception>(() => provider.PerformTokenRequest("unknown", pollInterval: 0));
+            Assert.Equal("Returned: 400 BadRequest", unknown.InnerException.Message);
         }
 
         [Fact]
@@ -278,6 +300,19 @@ namespace Security.Tests
             Assert.Equal("C#", _handler.LastRequest.Headers.GetValues("x-brimetocloud-sdk-variant").Single());
             Assert.StartsWith("Brimeto.ID v", _handler.LastRequest.Headers.GetValues("x-brimetocloud-sdk-version").Single());
             Assert.Equal(new[] { "Request: GET http://id.test/userinfo", "Response: 200 OK for GET http://id.test/userinfo" }, logger);
+
+            // Built on a UI thread, whose context runs nothing while the thread waits for the token.
+            using (var server = new SignInServer(_handler.Service, ServiceHandler.FreePort()))
+            {
+                var overHttp = new ClientCredentialTokenProvider(ServiceHandler.Endpoints(server.BaseAddress), "service", "secret");
+                var built = Task.Factory.StartNew(() =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(new BlockedUiContext());
+                    return new BearerTokenHttpClientProvider(overHttp, new Uri(server.BaseAddress)).ClientId;
+                }, TaskCreationOptions.LongRunning);
+                Assert.True(built.Wait(10000));
+                Assert.Equal("service", built.Result);
+            }
         }
 
         [Fact]
