@@ -93,14 +93,14 @@ namespace Brimeto.ID.Desktop
         /// <returns>True if the login succeeded.</returns>
         public async Task<bool> Login(bool silent = false, int timeoutInMs = 180000, CancellationToken cancellationToken = default(CancellationToken))
         {
-            _taskCompletionSource = new TaskCompletionSource<bool>();
+            var taskCompletionSource = _taskCompletionSource = new TaskCompletionSource<bool>();
 
 
-            // Cancelling ends the flow as cancelled. The registration is never disposed, so it
+            // Cancelling ends this flow as cancelled. The registration is never disposed, so it
             // stays attached to the token after Login returns.
             cancellationToken.Register(() =>
             {
-                _taskCompletionSource.TrySetCanceled();
+                taskCompletionSource.TrySetCanceled();
             });
 
             TCPAnalytics.SendMethodEvent(nameof(Login), _gaParameters);
@@ -152,11 +152,11 @@ namespace Brimeto.ID.Desktop
         /// <returns>True if the logout succeeded.</returns>
         public async Task<bool> Logout(bool singleSignOut = false, CancellationToken cancellationToken = default(CancellationToken))
         {
-            _taskCompletionSource = new TaskCompletionSource<bool>();
+            var taskCompletionSource = _taskCompletionSource = new TaskCompletionSource<bool>();
 
             cancellationToken.Register(() =>
             {
-                _taskCompletionSource.TrySetCanceled();
+                taskCompletionSource.TrySetCanceled();
             });
 
             TCPAnalytics.SendMethodEvent(nameof(Logout), _gaParameters);
@@ -180,7 +180,7 @@ namespace Brimeto.ID.Desktop
         private void OnConnection(IAsyncResult ar)
         {
             // The callback blocks its own thread until reading and validation finish.
-            Task.Run(async () =>
+            var connection = Task.Run(async () =>
             {
                 var pipe = (ar.AsyncState as NamedPipeServerStream);
                 pipe.EndWaitForConnection(ar);
@@ -209,7 +209,16 @@ namespace Brimeto.ID.Desktop
                     _taskCompletionSource.SetResult(valid);
                 }
 
-            }).Wait();
+            });
+            try
+            {
+                connection.Wait();
+            }
+            catch (AggregateException)
+            {
+                // The flow already ended (cancelled or timed out): its pipe is disposed, or its
+                // source is complete.
+            }
         }
     }
 }

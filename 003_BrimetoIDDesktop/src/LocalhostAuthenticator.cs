@@ -87,7 +87,7 @@ namespace Brimeto.ID.Desktop
 			if (IsLoggedIn)
 				return true;
 
-			var token = await _tokenProvider.RetrieveToken();
+			var token = await _tokenProvider.RetrieveToken().ConfigureAwait(false);
 			IsLoggedIn = !string.IsNullOrEmpty(token);
 			return IsLoggedIn;
 		}
@@ -121,7 +121,7 @@ namespace Brimeto.ID.Desktop
 
 			var state = Guid.NewGuid().ToString();
 
-			completionSource = new TaskCompletionSource<bool>();
+			var completionSource = new TaskCompletionSource<bool>();
 
 			// Cancelling makes the awaited task canceled, so Login throws rather than returning
 			// false.
@@ -194,7 +194,7 @@ namespace Brimeto.ID.Desktop
 			var result = true;
 			if (singleSignOut)
 			{
-				logoutCompletionSource = new TaskCompletionSource<bool>();
+				var logoutCompletionSource = new TaskCompletionSource<bool>();
 
 				cancellationToken.Register(() =>
 				{
@@ -268,7 +268,11 @@ namespace Brimeto.ID.Desktop
 				{
 					_listener = new LocalhostListener(_address);
 					if (!_listener.Start(_port))
+					{
+						// Dropped, so that the next access tries the port again.
+						_listener = null;
 						return null;
+					}
 				}
 
 				if (__tokenProvider == null)
@@ -301,8 +305,6 @@ namespace Brimeto.ID.Desktop
 		/// Static, so token retrieval is serialised across all wrappers of all instances.
 		/// </summary>
 		private static SemaphoreSlim _semaphoreSlim = new SemaphoreSlim(initialCount: 1);
-		private static TaskCompletionSource<bool> completionSource;
-		private static TaskCompletionSource<bool> logoutCompletionSource;
 		private class TokenProviderWrapper : ITokenProvider
 		{
 			private LocalhostAuthenticator _authenticator;

@@ -64,15 +64,16 @@ namespace Brimeto.ID.Desktop
 
 		private bool TryOpenPort(int port, out HttpListener listener)
 		{
+			listener = new HttpListener();
 			try
 			{
-				listener = new HttpListener();
 				listener.Prefixes.Add($"http://{Address}:{port}/");
 				listener.Start();
 				return true;
 			}
 			catch (Exception)
 			{
+				listener.Close();
 				listener = null;
 				return false;
 			}

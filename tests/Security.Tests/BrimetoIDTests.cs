@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Brimeto.ID;
@@ -23,14 +22,6 @@ namespace Security.Tests
         private class ListLogger : List<string>, ILogger
         {
             public void Log(string message) => Add(message);
-        }
-
-        /// <summary>
-        /// A UI thread's context while that thread is blocked: what is posted to it does not run.
-        /// </summary>
-        private class BlockedUiContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback callback, object state) { }
         }
 
         private AuthorizationCodeGrantTokenProvider CodeProvider(string secret = null)
@@ -305,13 +296,9 @@ namespace Security.Tests
             using (var server = new SignInServer(_handler.Service, ServiceHandler.FreePort()))
             {
                 var overHttp = new ClientCredentialTokenProvider(ServiceHandler.Endpoints(server.BaseAddress), "service", "secret");
-                var built = Task.Factory.StartNew(() =>
-                {
-                    SynchronizationContext.SetSynchronizationContext(new BlockedUiContext());
-                    return new BearerTokenHttpClientProvider(overHttp, new Uri(server.BaseAddress)).ClientId;
-                }, TaskCreationOptions.LongRunning);
-                Assert.True(built.Wait(10000));
-                Assert.Equal("service", built.Result);
+                var clientId = BlockedUiContext.Run(() => new BearerTokenHttpClientProvider(overHttp, new Uri(server.BaseAddress)).ClientId);
+                Assert.Same(clientId, await Task.WhenAny(clientId, Task.Delay(10000)));
+                Assert.Equal("service", await clientId);
             }
         }
 

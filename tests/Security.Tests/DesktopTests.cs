@@ -72,8 +72,20 @@ namespace Security.Tests
         [Fact]
         public async Task LocalhostAuthenticator_LogsInThroughTheBrowserAndOut()
         {
-            using (var authenticator = Authenticator())
+            var port = ServiceHandler.FreePort();
+            using (var authenticator = Authenticator().WithFixedPort(port))
             {
+                // Its fixed port busy at first: once it is free, a sign-in listens on it.
+                using (var busy = new LocalhostListener())
+                {
+                    Assert.True(busy.Start(port));
+                    await Assert.ThrowsAnyAsync<Exception>(() => authenticator.Login(timeoutInMs: 30000));
+                }
+                // A sign-in that the user leaves unfinished times out; the next one still signs in.
+                Environment.SetEnvironmentVariable("BROWSER", "true");
+                await Assert.ThrowsAsync<TimeoutException>(() => authenticator.Login(timeoutInMs: 500));
+                Environment.SetEnvironmentVariable("BROWSER", _browser);
+
                 Assert.Null(await authenticator.GetUserInfo());
                 Assert.True(await authenticator.Login(timeoutInMs: 30000));
                 Assert.True(authenticator.IsLoggedIn);
@@ -99,15 +111,19 @@ namespace Security.Tests
         public async Task LocalhostAuthenticator_StartsSignedInFromItsStorage()
         {
             var storage = new EncryptedStorage(new DictionaryStorage(), new byte[] { 1 });
+            // Tokens that expire at once: reading the cache refreshes them over HTTP.
+            _handler.Service.AccessTokenLifetime = 0;
             using (var first = Authenticator().WithPersistentStorage(storage))
             {
                 Assert.False(first.IsLoggedIn);
                 Assert.True(await first.Login(timeoutInMs: 30000));
             }
 
-            // No browser is needed for a cached sign-in.
+            // No browser is needed for a cached sign-in, and the app may read it on its UI thread.
             Environment.SetEnvironmentVariable("BROWSER", "false");
-            using (var second = Authenticator().WithPersistentStorage(storage))
+            var onUiThread = BlockedUiContext.Run(() => Authenticator().WithPersistentStorage(storage));
+            Assert.Same(onUiThread, await Task.WhenAny(onUiThread, Task.Delay(10000)));
+            using (var second = await onUiThread)
             {
                 Assert.True(second.IsLoggedIn);
                 Assert.True(await second.Login(timeoutInMs: 1000));

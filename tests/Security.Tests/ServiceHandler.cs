@@ -21,6 +21,26 @@ namespace Security.Tests
     }
 
     /// <summary>
+    /// A UI thread's context while that thread is blocked: what is posted to it does not run.
+    /// </summary>
+    class BlockedUiContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback callback, object state) { }
+
+        /// <summary>
+        /// Runs the function on a thread of its own with this context, as on a UI thread.
+        /// </summary>
+        public static Task<T> Run<T>(Func<T> function)
+        {
+            return Task.Factory.StartNew(() =>
+            {
+                SetSynchronizationContext(new BlockedUiContext());
+                return function();
+            }, TaskCreationOptions.LongRunning);
+        }
+    }
+
+    /// <summary>
     /// Hands each request to the sign-in stand-in's endpoints in process, which compute its answer.
     /// </summary>
     class ServiceHandler : HttpMessageHandler
