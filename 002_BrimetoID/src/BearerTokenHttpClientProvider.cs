@@ -67,7 +67,7 @@ namespace Brimeto.ID
                 _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 
                 // add commonly used SDK headers
-                _client.DefaultRequestHeaders.Add("x-brimetocloud-sdk-variant", $"C#");
+                _client.DefaultRequestHeaders.Add("x-brimetocloud-sdk-variant", "C#");
                 _client.DefaultRequestHeaders.Add("x-brimetocloud-sdk-version", this._gaParameters.ClientName+" v"+this._gaParameters.ClientVersion);
             }
 
@@ -94,12 +94,12 @@ namespace Brimeto.ID
             await new SynchronizationContextRemover();
             if (_tokenProvider != null)
             {
-                var jwtToken = new JwtSecurityTokenHandler();
+                var tokenHandler = new JwtSecurityTokenHandler();
 
-                var s = await _tokenProvider.RetrieveToken();
+                var token = await _tokenProvider.RetrieveToken();
                 // ReadJwtToken only parses the token; it does not validate the signature or
                 // expiry.
-                return jwtToken.ReadJwtToken(s).Subject;
+                return tokenHandler.ReadJwtToken(token).Subject;
 
             }
             else
