@@ -110,9 +110,9 @@ namespace Brimeto.ID.Desktop
 			}
 			catch (Exception ex)
 			{
-				ExceptionParameters p = new ExceptionParameters(this._gaParameters);
-				p.ExceptionMessage = ex.Message;
-				TCPAnalytics.SendExceptionEvent("Login", p);
+				ExceptionParameters parameters = new ExceptionParameters(this._gaParameters);
+				parameters.ExceptionMessage = ex.Message;
+				TCPAnalytics.SendExceptionEvent("Login", parameters);
 			}
 
 			// A new PKCE verifier for every interactive attempt.
@@ -183,8 +183,8 @@ namespace Brimeto.ID.Desktop
 
 			var state = Guid.NewGuid().ToString();
 
-			var spaLogoutUri = await _tokenProvider.GetOAuthLogoutRedirect(state);
-			var logoutUrl = new Uri(spaLogoutUri, UriKind.Absolute);
+			var logoutUri = await _tokenProvider.GetOAuthLogoutRedirect(state);
+			var logoutUrl = new Uri(logoutUri, UriKind.Absolute);
 
 			IsLoggedIn = false;
 			// Dropping the provider makes the next access build a new one, and a new claimset
