@@ -18,11 +18,11 @@ namespace Brimeto.ID.Desktop
     public class CustomUrlAuthenticator : IAuthenticator
     {
 
+        private AuthorizationCodeGrantTokenProvider _tokenProvider;
         /// <summary>
         /// The login and logout flows share this source, so starting a new flow replaces the one an
         /// earlier call may still be awaiting.
         /// </summary>
-        private AuthorizationCodeGrantTokenProvider _tokenProvider;
         private TaskCompletionSource<bool> _taskCompletionSource;
         private BrowserPreferences _browserPreferences;
         private GAParameters _gaParameters = new GAParameters();
@@ -114,7 +114,7 @@ namespace Brimeto.ID.Desktop
 
                 // The pipe name is passed to the token provider so that the redirect can write the
                 // returned code back to this process.
-                Brimeto.ID.Desktop.Browser.Launch(new System.Uri(await _tokenProvider.GetOAuthRedirect(pipeName), UriKind.Absolute), _browserPreferences);
+                Browser.Launch(new Uri(await _tokenProvider.GetOAuthRedirect(pipeName), UriKind.Absolute), _browserPreferences);
 
                 var oauthTask = _taskCompletionSource.Task;
 
@@ -168,7 +168,7 @@ namespace Brimeto.ID.Desktop
                 // using block disposes it once the result is set.
                 pipe.BeginWaitForConnection(OnConnection, pipe);
 
-                Brimeto.ID.Desktop.Browser.Launch(new System.Uri(await _tokenProvider.GetOAuthLogoutRedirect(pipeName), UriKind.Absolute), _browserPreferences);
+                Browser.Launch(new Uri(await _tokenProvider.GetOAuthLogoutRedirect(pipeName), UriKind.Absolute), _browserPreferences);
 
                 // Logout has no timeout and waits until the callback or the cancellation token
                 // completes the source.
